@@ -131,10 +131,10 @@ namespace Flatfile2SQLSP
                                 for(int i = 0; i < houseEntryRow.Count; ++i)
                                 {
                                     // Indexes by the column list, not by the split fields. A
-                                    // record with fewer pipe-separated fields than columns throws
-                                    // ArgumentOutOfRangeException. Extra fields beyond the column
-                                    // count are dropped silently.
-                                    string classInput = houseInputRow[i] as String;
+                                    // record with fewer pipe-separated fields than columns gets ''
+                                    // for each missing one. Extra fields beyond the column count
+                                    // are dropped silently.
+                                    string classInput = i < houseInputRow.Count ? houseInputRow[i] as String : "";
                                     if (i == houseEntryRow.Count - 1)
                                     {
                                         output.Write("'"+ classInput +"'");
@@ -241,7 +241,7 @@ namespace Flatfile2SQLSP
                                 output.Write(") VALUES (");
                                 for(int i = 0; i < houseEntryRow.Count; ++i)
                                 {
-                                    string classInput = houseInputRow[i] as String;
+                                    string classInput = i < houseInputRow.Count ? houseInputRow[i] as String : "";
                                     if (i == houseEntryRow.Count - 1)
                                     {
                                         output.Write("'"+ classInput +"'");
@@ -271,8 +271,8 @@ namespace Flatfile2SQLSP
             {
                 if (File.Exists (DMapIcons))
                 {
-                    // Seven columns, so each record in dynamicmapicons.cfg needs at least seven
-                    // fields.
+                    // Seven columns, so up to seven fields of each record in dynamicmapicons.cfg
+                    // are written.
                     houseEntryRow.Add ("MarkerType");
                     houseEntryRow.Add ("Color");
                     houseEntryRow.Add ("VW");
@@ -318,7 +318,7 @@ namespace Flatfile2SQLSP
                                 output.Write(") VALUES (");
                                 for(int i = 0; i < houseEntryRow.Count; ++i)
                                 {
-                                    string classInput = houseInputRow[i] as String;
+                                    string classInput = i < houseInputRow.Count ? houseInputRow[i] as String : "";
                                     if (i == houseEntryRow.Count - 1)
                                     {
                                         output.Write("'"+ classInput +"'");

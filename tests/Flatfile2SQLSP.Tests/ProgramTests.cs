@@ -41,11 +41,12 @@ namespace Flatfile2SQLSP.Tests
         }
 
         [Fact]
-        public void HousesConvertsEachRecordUpToTheBlankLine()
+        public void HousesConvertsEachRecordUpToTheBlankLineAndFillsMissingFields()
         {
             File.WriteAllText("apartments.cfg",
                 "1|2|5|O'Neil Villa|Sam\\Carter|100.5|200.5|10.0|0|300.5|400.5|20.0|0|1|0|0|50000|100|0|0|0|0|0|0|0|0|1|12|1|0|90.0|180.0\n"
                 + "0|1|6|Shack|Nobody|1|2|3|4|5|6|7|8|0|1|250|1000|0|1|2|3|4|5|6|7|8|0|13|0|1|45.0|270.0\n"
+                + "1|1|8|Tent\n"
                 + "\n"
                 + "1|1|7|Lost|Nobody|1|2|3|4|5|6|7|8|0|1|250|1000|0|1|2|3|4|5|6|7|8|0|14|0|1|45.0|270.0\n");
             Run("houses");
@@ -56,32 +57,35 @@ namespace Flatfile2SQLSP.Tests
                 + "`CustomInterior`,`CustomExterior`,`ExteriorA`,`InteriorA`";
             Assert.Equal(
                 Insert("houses", columns, "1|2|5|ONeil Villa|Sam\\\\Carter|100.5|200.5|10.0|0|300.5|400.5|20.0|0|1|0|0|50000|100|0|0|0|0|0|0|0|0|1|12|1|0|90.0|180.0")
-                + Insert("houses", columns, "0|1|6|Shack|Nobody|1|2|3|4|5|6|7|8|0|1|250|1000|0|1|2|3|4|5|6|7|8|0|13|0|1|45.0|270.0"),
+                + Insert("houses", columns, "0|1|6|Shack|Nobody|1|2|3|4|5|6|7|8|0|1|250|1000|0|1|2|3|4|5|6|7|8|0|13|0|1|45.0|270.0")
+                + Insert("houses", columns, "1|1|8|Tent" + new string('|', 28)),
                 File.ReadAllText("dump.sql"));
         }
 
         [Fact]
-        public void DoorsConvertsEachRecord()
+        public void DoorsConvertsEachRecordAndFillsMissingFields()
         {
             const string first = "Bank|1|0|0|2|3|1455.1|-1020.5|23.8|180.0|2305.2|-16.1|26.7|270.0|0|0|0|1|0|0|0|1|1318|none|0";
             const string second = "Gym|0|0|0|4|5|2229.9|-1721.4|13.5|90.0|772.1|-3.8|1000.7|0.0|1|1|2|0|3|4|1|0|1239|secret|1";
-            File.WriteAllText("dynamicdoors.cfg", first + "\n" + second + "\n");
+            File.WriteAllText("dynamicdoors.cfg", first + "\n" + second + "\nShed|0\n");
             Run("doors");
             const string columns = "`Description`,`CustomInterior`,`ExteriorVW`,`ExteriorInt`,`InteriorVW`,`InteriorInt`,"
                 + "`ExteriorX`,`ExteriorY`,`ExteriorZ`,`ExteriorA`,`InteriorX`,`InteriorY`,`InteriorZ`,`InteriorA`,"
                 + "`CustomExterior`,`VIP`,`Family`,`Faction`,`Admin`,`Wanted`,`VehicleAble`,`Color`,`PickupModel`,`Pass`,`Locked`";
-            Assert.Equal(Insert("ddoors", columns, first) + Insert("ddoors", columns, second),
+            Assert.Equal(Insert("ddoors", columns, first) + Insert("ddoors", columns, second)
+                + Insert("ddoors", columns, "Shed|0" + new string('|', 23)),
                 File.ReadAllText("dump.sql"));
         }
 
         [Fact]
-        public void IconsRerunAppendsToTheScript()
+        public void IconsRerunAppendsToTheScriptAndFillsMissingFields()
         {
             const string icon = "31|0|0|0|1500.5|-1650.25|13.5";
-            File.WriteAllText("dynamicmapicons.cfg", icon + "\n");
+            File.WriteAllText("dynamicmapicons.cfg", icon + "\n41|1\n");
             Run("icons");
             Run("icons");
-            string statement = Insert("dmapicons", "`MarkerType`,`Color`,`VW`,`Int`,`PosX`,`PosY`,`PosZ`", icon);
+            const string columns = "`MarkerType`,`Color`,`VW`,`Int`,`PosX`,`PosY`,`PosZ`";
+            string statement = Insert("dmapicons", columns, icon) + Insert("dmapicons", columns, "41|1|||||");
             Assert.Equal(statement + statement, File.ReadAllText("dump.sql"));
         }
 

@@ -13,14 +13,13 @@ namespace Flatfile2SQLSP
             Console.WriteLine("-- By Sam 'NightOwl' Carter");
             Console.WriteLine("");
             Console.WriteLine("Which Cfg? (houses, doors, icons, etc): ");
-            // The mode is read first but is the second parameter of ProcessFile. The two inputs
-            // are swapped in the call accordingly.
-            String arg1 = Console.ReadLine();
+            // The mode is read first but is the second parameter of ProcessFile.
+            String cfgmode = Console.ReadLine();
             Console.WriteLine("Output File?:");
-            String arg0 = Console.ReadLine();
+            String fileName = Console.ReadLine();
             // ".sql" is always appended, so entering "dump.sql" produces "dump.sql.sql".
-            arg0 = arg0 + ".sql";
-            ProcessFile(arg0, arg1);
+            fileName = fileName + ".sql";
+            ProcessFile(fileName, cfgmode);
         }
         
         public static int ProcessFile(string fileName, string cfgmode)

@@ -82,9 +82,9 @@ namespace Flatfile2SQLSP
                     
                     TextReader tr = new StreamReader (Houses);
                     
-                    int networkFinished = 0;
+                    int fileFinished = 0;
                     int houseID = 0;
-                    while (networkFinished == 0)
+                    while (fileFinished == 0)
                     {
                         // The counter is printed before it is incremented, so the first record
                         // shows as 0. When the terminating blank line or end of file is read, one
@@ -98,14 +98,13 @@ namespace Flatfile2SQLSP
                         // converted.
                         if (!string.IsNullOrWhiteSpace(currentLine))
                         {
-                            string[] networkEntry = currentLine.Split('|');
-                            foreach(string str_currentEntry in networkEntry)
+                            string[] fields = currentLine.Split('|');
+                            foreach(string field in fields)
                             {
                                 // Backslashes are doubled so a backslash in a field stays literal
                                 // inside the quoted SQL string. Single quotes are removed, not
                                 // escaped, so O'Neil becomes ONeil in the script.
-                                string str_currentEntry2 = str_currentEntry.Replace("\\","\\\\").Replace("'","");
-                                houseInputRow.Add (str_currentEntry2);
+                                houseInputRow.Add (field.Replace("\\","\\\\").Replace("'",""));
                             }
                             // The output file is reopened in append mode for each record.
                             // Rerunning with the same name adds to the existing script instead of
@@ -155,7 +154,7 @@ namespace Flatfile2SQLSP
                             // while writing a record leaves the cfg file open until the process
                             // exits.
                             tr.Close();
-                            networkFinished = 1;
+                            fileFinished = 1;
                         }
                     }
                 }
@@ -205,9 +204,9 @@ namespace Flatfile2SQLSP
                     
                     TextReader tr = new StreamReader (DDoor);
                     
-                    int networkFinished = 0;
+                    int fileFinished = 0;
                     int houseID = 0;
-                    while (networkFinished == 0)
+                    while (fileFinished == 0)
                     {
                         Console.WriteLine("Parsing DDoorID " + houseID.ToString() + "...");
                         houseID++;
@@ -215,11 +214,10 @@ namespace Flatfile2SQLSP
                         string currentLine = tr.ReadLine();
                         if (!string.IsNullOrWhiteSpace(currentLine))
                         {
-                            string[] networkEntry = currentLine.Split('|');
-                            foreach(string str_currentEntry in networkEntry)
+                            string[] fields = currentLine.Split('|');
+                            foreach(string field in fields)
                             {
-                                string str_currentEntry2 = str_currentEntry.Replace("\\","\\\\").Replace("'","");
-                                houseInputRow.Add (str_currentEntry2);
+                                houseInputRow.Add (field.Replace("\\","\\\\").Replace("'",""));
                             }
                             using (var output = outFile.AppendText())
                             {
@@ -256,7 +254,7 @@ namespace Flatfile2SQLSP
                         else
                         {
                             tr.Close();
-                            networkFinished = 1;
+                            fileFinished = 1;
                         }
                     }
                 }
@@ -282,9 +280,9 @@ namespace Flatfile2SQLSP
                     
                     TextReader tr = new StreamReader (DMapIcons);
                     
-                    int networkFinished = 0;
+                    int fileFinished = 0;
                     int houseID = 0;
-                    while (networkFinished == 0)
+                    while (fileFinished == 0)
                     {
                         Console.WriteLine("Parsing DMAPICON " + houseID.ToString() + "...");
                         houseID++;
@@ -292,11 +290,10 @@ namespace Flatfile2SQLSP
                         string currentLine = tr.ReadLine();
                         if (!string.IsNullOrWhiteSpace(currentLine))
                         {
-                            string[] networkEntry = currentLine.Split('|');
-                            foreach(string str_currentEntry in networkEntry)
+                            string[] fields = currentLine.Split('|');
+                            foreach(string field in fields)
                             {
-                                string str_currentEntry2 = str_currentEntry.Replace("\\","\\\\").Replace("'","");
-                                houseInputRow.Add (str_currentEntry2);
+                                houseInputRow.Add (field.Replace("\\","\\\\").Replace("'",""));
                             }
                             using (var output = outFile.AppendText())
                             {
@@ -333,7 +330,7 @@ namespace Flatfile2SQLSP
                         else
                         {
                             tr.Close();
-                            networkFinished = 1;
+                            fileFinished = 1;
                         }
                     }
                 }

@@ -34,7 +34,7 @@ namespace Flatfile2SQLSP
             ArrayList houseEntryRow = new ArrayList();
             // Escaped field values of the current line. This is cleared at the top of every loop
             // pass so the fields from one record never leak into the next.
-            ArrayList houseInputRow = new ArrayList();
+            ArrayList fieldValues = new ArrayList();
             
             FileInfo outFile = new FileInfo(fileName);
             
@@ -83,15 +83,15 @@ namespace Flatfile2SQLSP
                     TextReader tr = new StreamReader (Houses);
                     
                     int fileFinished = 0;
-                    int houseID = 0;
+                    int recordID = 0;
                     while (fileFinished == 0)
                     {
                         // The counter is printed before it is incremented, so the first record
                         // shows as 0. When the terminating blank line or end of file is read, one
                         // more number is also printed.
-                        Console.WriteLine("Parsing HouseID " + houseID.ToString() + "...");
-                        houseID++;
-                        houseInputRow.Clear();
+                        Console.WriteLine("Parsing HouseID " + recordID.ToString() + "...");
+                        recordID++;
+                        fieldValues.Clear();
                         string currentLine = tr.ReadLine();
                         // A blank or whitespace-only line ends the whole file, not just that
                         // record. Records after an empty line in the middle of the cfg are never
@@ -104,7 +104,7 @@ namespace Flatfile2SQLSP
                                 // Backslashes are doubled so a backslash in a field stays literal
                                 // inside the quoted SQL string. Single quotes are removed, not
                                 // escaped, so O'Neil becomes ONeil in the script.
-                                houseInputRow.Add (field.Replace("\\","\\\\").Replace("'",""));
+                                fieldValues.Add (field.Replace("\\","\\\\").Replace("'",""));
                             }
                             // The output file is reopened in append mode for each record.
                             // Rerunning with the same name adds to the existing script instead of
@@ -114,14 +114,14 @@ namespace Flatfile2SQLSP
                                 output.Write("INSERT INTO `houses` (");
                                 for(int i = 0; i < houseEntryRow.Count; ++i)
                                 {
-                                    string classInput = houseEntryRow[i] as String;
+                                    string columnName = houseEntryRow[i] as String;
                                     if (i == houseEntryRow.Count - 1)
                                     {
-                                        output.Write("`"+ classInput +"`");
+                                        output.Write("`"+ columnName +"`");
                                     }
                                     else
                                     {
-                                        output.Write("`"+ classInput +"`,");
+                                        output.Write("`"+ columnName +"`,");
                                     }
                                 }
                                 
@@ -132,14 +132,14 @@ namespace Flatfile2SQLSP
                                     // record with fewer pipe-separated fields than columns gets ''
                                     // for each missing one. Extra fields beyond the column count
                                     // are dropped silently.
-                                    string classInput = i < houseInputRow.Count ? houseInputRow[i] as String : "";
+                                    string fieldValue = i < fieldValues.Count ? fieldValues[i] as String : "";
                                     if (i == houseEntryRow.Count - 1)
                                     {
-                                        output.Write("'"+ classInput +"'");
+                                        output.Write("'"+ fieldValue +"'");
                                     }
                                     else
                                     {
-                                        output.Write("'"+ classInput +"',");
+                                        output.Write("'"+ fieldValue +"',");
                                     }
                                 }
                                 // Each statement ends with a bare "\n" rather than
@@ -205,47 +205,47 @@ namespace Flatfile2SQLSP
                     TextReader tr = new StreamReader (DDoor);
                     
                     int fileFinished = 0;
-                    int houseID = 0;
+                    int recordID = 0;
                     while (fileFinished == 0)
                     {
-                        Console.WriteLine("Parsing DDoorID " + houseID.ToString() + "...");
-                        houseID++;
-                        houseInputRow.Clear();
+                        Console.WriteLine("Parsing DDoorID " + recordID.ToString() + "...");
+                        recordID++;
+                        fieldValues.Clear();
                         string currentLine = tr.ReadLine();
                         if (!string.IsNullOrWhiteSpace(currentLine))
                         {
                             string[] fields = currentLine.Split('|');
                             foreach(string field in fields)
                             {
-                                houseInputRow.Add (field.Replace("\\","\\\\").Replace("'",""));
+                                fieldValues.Add (field.Replace("\\","\\\\").Replace("'",""));
                             }
                             using (var output = outFile.AppendText())
                             {
                                 output.Write("INSERT INTO `ddoors` (");
                                 for(int i = 0; i < houseEntryRow.Count; ++i)
                                 {
-                                    string classInput = houseEntryRow[i] as String;
+                                    string columnName = houseEntryRow[i] as String;
                                     if (i == houseEntryRow.Count - 1)
                                     {
-                                        output.Write("`"+ classInput +"`");
+                                        output.Write("`"+ columnName +"`");
                                     }
                                     else
                                     {
-                                        output.Write("`"+ classInput +"`,");
+                                        output.Write("`"+ columnName +"`,");
                                     }
                                 }
                                 
                                 output.Write(") VALUES (");
                                 for(int i = 0; i < houseEntryRow.Count; ++i)
                                 {
-                                    string classInput = i < houseInputRow.Count ? houseInputRow[i] as String : "";
+                                    string fieldValue = i < fieldValues.Count ? fieldValues[i] as String : "";
                                     if (i == houseEntryRow.Count - 1)
                                     {
-                                        output.Write("'"+ classInput +"'");
+                                        output.Write("'"+ fieldValue +"'");
                                     }
                                     else
                                     {
-                                        output.Write("'"+ classInput +"',");
+                                        output.Write("'"+ fieldValue +"',");
                                     }
                                 }
                                 output.Write(");\n");
@@ -281,47 +281,47 @@ namespace Flatfile2SQLSP
                     TextReader tr = new StreamReader (DMapIcons);
                     
                     int fileFinished = 0;
-                    int houseID = 0;
+                    int recordID = 0;
                     while (fileFinished == 0)
                     {
-                        Console.WriteLine("Parsing DMAPICON " + houseID.ToString() + "...");
-                        houseID++;
-                        houseInputRow.Clear();
+                        Console.WriteLine("Parsing DMAPICON " + recordID.ToString() + "...");
+                        recordID++;
+                        fieldValues.Clear();
                         string currentLine = tr.ReadLine();
                         if (!string.IsNullOrWhiteSpace(currentLine))
                         {
                             string[] fields = currentLine.Split('|');
                             foreach(string field in fields)
                             {
-                                houseInputRow.Add (field.Replace("\\","\\\\").Replace("'",""));
+                                fieldValues.Add (field.Replace("\\","\\\\").Replace("'",""));
                             }
                             using (var output = outFile.AppendText())
                             {
                                 output.Write("INSERT INTO `dmapicons` (");
                                 for(int i = 0; i < houseEntryRow.Count; ++i)
                                 {
-                                    string classInput = houseEntryRow[i] as String;
+                                    string columnName = houseEntryRow[i] as String;
                                     if (i == houseEntryRow.Count - 1)
                                     {
-                                        output.Write("`"+ classInput +"`");
+                                        output.Write("`"+ columnName +"`");
                                     }
                                     else
                                     {
-                                        output.Write("`"+ classInput +"`,");
+                                        output.Write("`"+ columnName +"`,");
                                     }
                                 }
                                 
                                 output.Write(") VALUES (");
                                 for(int i = 0; i < houseEntryRow.Count; ++i)
                                 {
-                                    string classInput = i < houseInputRow.Count ? houseInputRow[i] as String : "";
+                                    string fieldValue = i < fieldValues.Count ? fieldValues[i] as String : "";
                                     if (i == houseEntryRow.Count - 1)
                                     {
-                                        output.Write("'"+ classInput +"'");
+                                        output.Write("'"+ fieldValue +"'");
                                     }
                                     else
                                     {
-                                        output.Write("'"+ classInput +"',");
+                                        output.Write("'"+ fieldValue +"',");
                                     }
                                 }
                                 output.Write(");\n");

@@ -31,7 +31,7 @@ namespace Flatfile2SQLSP
             string DMapIcons = "dynamicmapicons.cfg";
             // Column names, filled once by whichever branch runs. Only one branch can match a
             // given cfgmode, so the list is never appended to twice.
-            ArrayList houseEntryRow = new ArrayList();
+            ArrayList columnNames = new ArrayList();
             // Escaped field values of the current line. This is cleared at the top of every loop
             // pass so the fields from one record never leak into the next.
             ArrayList fieldValues = new ArrayList();
@@ -47,38 +47,38 @@ namespace Flatfile2SQLSP
                 {
                     // Column order must match the field order of each line in apartments.cfg. The
                     // Nth pipe-separated field is written into the Nth column named here.
-                    houseEntryRow.Add ("Owned");
-                    houseEntryRow.Add ("Level");
-                    houseEntryRow.Add ("HInteriorWorld");
-                    houseEntryRow.Add ("Description");
-                    houseEntryRow.Add ("Owner");
-                    houseEntryRow.Add ("ExteriorX");
-                    houseEntryRow.Add ("ExteriorY");
-                    houseEntryRow.Add ("ExteriorZ");
-                    houseEntryRow.Add ("ExteriorR");
-                    houseEntryRow.Add ("InteriorX");
-                    houseEntryRow.Add ("InteriorY");
-                    houseEntryRow.Add ("InteriorZ");
-                    houseEntryRow.Add ("InteriorR");
-                    houseEntryRow.Add ("Lock");
-                    houseEntryRow.Add ("Rentable");
-                    houseEntryRow.Add ("RentFee");
-                    houseEntryRow.Add ("Value");
-                    houseEntryRow.Add ("SafeMoney");
-                    houseEntryRow.Add ("Pot");
-                    houseEntryRow.Add ("Crack");
-                    houseEntryRow.Add ("Materials");
-                    houseEntryRow.Add ("Weapons0");
-                    houseEntryRow.Add ("Weapons1");
-                    houseEntryRow.Add ("Weapons2");
-                    houseEntryRow.Add ("Weapons3");
-                    houseEntryRow.Add ("Weapons4");
-                    houseEntryRow.Add ("GLUpgrade");
-                    houseEntryRow.Add ("PickupID");
-                    houseEntryRow.Add ("CustomInterior");
-                    houseEntryRow.Add ("CustomExterior");
-                    houseEntryRow.Add ("ExteriorA");
-                    houseEntryRow.Add ("InteriorA");
+                    columnNames.Add ("Owned");
+                    columnNames.Add ("Level");
+                    columnNames.Add ("HInteriorWorld");
+                    columnNames.Add ("Description");
+                    columnNames.Add ("Owner");
+                    columnNames.Add ("ExteriorX");
+                    columnNames.Add ("ExteriorY");
+                    columnNames.Add ("ExteriorZ");
+                    columnNames.Add ("ExteriorR");
+                    columnNames.Add ("InteriorX");
+                    columnNames.Add ("InteriorY");
+                    columnNames.Add ("InteriorZ");
+                    columnNames.Add ("InteriorR");
+                    columnNames.Add ("Lock");
+                    columnNames.Add ("Rentable");
+                    columnNames.Add ("RentFee");
+                    columnNames.Add ("Value");
+                    columnNames.Add ("SafeMoney");
+                    columnNames.Add ("Pot");
+                    columnNames.Add ("Crack");
+                    columnNames.Add ("Materials");
+                    columnNames.Add ("Weapons0");
+                    columnNames.Add ("Weapons1");
+                    columnNames.Add ("Weapons2");
+                    columnNames.Add ("Weapons3");
+                    columnNames.Add ("Weapons4");
+                    columnNames.Add ("GLUpgrade");
+                    columnNames.Add ("PickupID");
+                    columnNames.Add ("CustomInterior");
+                    columnNames.Add ("CustomExterior");
+                    columnNames.Add ("ExteriorA");
+                    columnNames.Add ("InteriorA");
                     
                     TextReader tr = new StreamReader (Houses);
                     
@@ -112,10 +112,10 @@ namespace Flatfile2SQLSP
                             using (var output = outFile.AppendText())
                             {
                                 output.Write("INSERT INTO `houses` (");
-                                for(int i = 0; i < houseEntryRow.Count; ++i)
+                                for(int i = 0; i < columnNames.Count; ++i)
                                 {
-                                    string columnName = houseEntryRow[i] as String;
-                                    if (i == houseEntryRow.Count - 1)
+                                    string columnName = columnNames[i] as String;
+                                    if (i == columnNames.Count - 1)
                                     {
                                         output.Write("`"+ columnName +"`");
                                     }
@@ -126,14 +126,14 @@ namespace Flatfile2SQLSP
                                 }
                                 
                                 output.Write(") VALUES (");
-                                for(int i = 0; i < houseEntryRow.Count; ++i)
+                                for(int i = 0; i < columnNames.Count; ++i)
                                 {
                                     // Indexes by the column list, not by the split fields. A
                                     // record with fewer pipe-separated fields than columns gets ''
                                     // for each missing one. Extra fields beyond the column count
                                     // are dropped silently.
                                     string fieldValue = i < fieldValues.Count ? fieldValues[i] as String : "";
-                                    if (i == houseEntryRow.Count - 1)
+                                    if (i == columnNames.Count - 1)
                                     {
                                         output.Write("'"+ fieldValue +"'");
                                     }
@@ -176,31 +176,31 @@ namespace Flatfile2SQLSP
                 {
                     // Same positional rule as houses: the field order in dynamicdoors.cfg must
                     // match this list.
-                    houseEntryRow.Add ("Description");
-                    houseEntryRow.Add ("CustomInterior");
-                    houseEntryRow.Add ("ExteriorVW");
-                    houseEntryRow.Add ("ExteriorInt");
-                    houseEntryRow.Add ("InteriorVW");
-                    houseEntryRow.Add ("InteriorInt");
-                    houseEntryRow.Add ("ExteriorX");
-                    houseEntryRow.Add ("ExteriorY");
-                    houseEntryRow.Add ("ExteriorZ");
-                    houseEntryRow.Add ("ExteriorA");
-                    houseEntryRow.Add ("InteriorX");
-                    houseEntryRow.Add ("InteriorY");
-                    houseEntryRow.Add ("InteriorZ");
-                    houseEntryRow.Add ("InteriorA");
-                    houseEntryRow.Add ("CustomExterior");
-                    houseEntryRow.Add ("VIP");
-                    houseEntryRow.Add ("Family");
-                    houseEntryRow.Add ("Faction");
-                    houseEntryRow.Add ("Admin");
-                    houseEntryRow.Add ("Wanted");
-                    houseEntryRow.Add ("VehicleAble");
-                    houseEntryRow.Add ("Color");
-                    houseEntryRow.Add ("PickupModel");
-                    houseEntryRow.Add ("Pass");
-                    houseEntryRow.Add ("Locked");
+                    columnNames.Add ("Description");
+                    columnNames.Add ("CustomInterior");
+                    columnNames.Add ("ExteriorVW");
+                    columnNames.Add ("ExteriorInt");
+                    columnNames.Add ("InteriorVW");
+                    columnNames.Add ("InteriorInt");
+                    columnNames.Add ("ExteriorX");
+                    columnNames.Add ("ExteriorY");
+                    columnNames.Add ("ExteriorZ");
+                    columnNames.Add ("ExteriorA");
+                    columnNames.Add ("InteriorX");
+                    columnNames.Add ("InteriorY");
+                    columnNames.Add ("InteriorZ");
+                    columnNames.Add ("InteriorA");
+                    columnNames.Add ("CustomExterior");
+                    columnNames.Add ("VIP");
+                    columnNames.Add ("Family");
+                    columnNames.Add ("Faction");
+                    columnNames.Add ("Admin");
+                    columnNames.Add ("Wanted");
+                    columnNames.Add ("VehicleAble");
+                    columnNames.Add ("Color");
+                    columnNames.Add ("PickupModel");
+                    columnNames.Add ("Pass");
+                    columnNames.Add ("Locked");
                     
                     TextReader tr = new StreamReader (DDoor);
                     
@@ -222,10 +222,10 @@ namespace Flatfile2SQLSP
                             using (var output = outFile.AppendText())
                             {
                                 output.Write("INSERT INTO `ddoors` (");
-                                for(int i = 0; i < houseEntryRow.Count; ++i)
+                                for(int i = 0; i < columnNames.Count; ++i)
                                 {
-                                    string columnName = houseEntryRow[i] as String;
-                                    if (i == houseEntryRow.Count - 1)
+                                    string columnName = columnNames[i] as String;
+                                    if (i == columnNames.Count - 1)
                                     {
                                         output.Write("`"+ columnName +"`");
                                     }
@@ -236,10 +236,10 @@ namespace Flatfile2SQLSP
                                 }
                                 
                                 output.Write(") VALUES (");
-                                for(int i = 0; i < houseEntryRow.Count; ++i)
+                                for(int i = 0; i < columnNames.Count; ++i)
                                 {
                                     string fieldValue = i < fieldValues.Count ? fieldValues[i] as String : "";
-                                    if (i == houseEntryRow.Count - 1)
+                                    if (i == columnNames.Count - 1)
                                     {
                                         output.Write("'"+ fieldValue +"'");
                                     }
@@ -270,13 +270,13 @@ namespace Flatfile2SQLSP
                 {
                     // Seven columns, so up to seven fields of each record in dynamicmapicons.cfg
                     // are written.
-                    houseEntryRow.Add ("MarkerType");
-                    houseEntryRow.Add ("Color");
-                    houseEntryRow.Add ("VW");
-                    houseEntryRow.Add ("Int");
-                    houseEntryRow.Add ("PosX");
-                    houseEntryRow.Add ("PosY");
-                    houseEntryRow.Add ("PosZ");
+                    columnNames.Add ("MarkerType");
+                    columnNames.Add ("Color");
+                    columnNames.Add ("VW");
+                    columnNames.Add ("Int");
+                    columnNames.Add ("PosX");
+                    columnNames.Add ("PosY");
+                    columnNames.Add ("PosZ");
                     
                     TextReader tr = new StreamReader (DMapIcons);
                     
@@ -298,10 +298,10 @@ namespace Flatfile2SQLSP
                             using (var output = outFile.AppendText())
                             {
                                 output.Write("INSERT INTO `dmapicons` (");
-                                for(int i = 0; i < houseEntryRow.Count; ++i)
+                                for(int i = 0; i < columnNames.Count; ++i)
                                 {
-                                    string columnName = houseEntryRow[i] as String;
-                                    if (i == houseEntryRow.Count - 1)
+                                    string columnName = columnNames[i] as String;
+                                    if (i == columnNames.Count - 1)
                                     {
                                         output.Write("`"+ columnName +"`");
                                     }
@@ -312,10 +312,10 @@ namespace Flatfile2SQLSP
                                 }
                                 
                                 output.Write(") VALUES (");
-                                for(int i = 0; i < houseEntryRow.Count; ++i)
+                                for(int i = 0; i < columnNames.Count; ++i)
                                 {
                                     string fieldValue = i < fieldValues.Count ? fieldValues[i] as String : "";
-                                    if (i == houseEntryRow.Count - 1)
+                                    if (i == columnNames.Count - 1)
                                     {
                                         output.Write("'"+ fieldValue +"'");
                                     }
